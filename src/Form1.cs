@@ -81,8 +81,9 @@ namespace appstore1._03
             if (File.Exists(DonationFile)) {
                 try {
                     StreamReader sr = new StreamReader(DonationFile);
-                    count = int.Parse(sr.ReadToEnd());
+                    string text = sr.ReadToEnd();
                     sr.Close();
+                    count = int.Parse(text);
                 } catch { count = 0; }
             }
             return count;
