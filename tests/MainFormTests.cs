@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using appstore1._03;
 using Xunit;
 
 namespace appstore1._03.Tests
