@@ -11,8 +11,7 @@ namespace appstore1._03.Properties {
         public static System.Resources.ResourceManager ResourceManager {
             get {
                 if ((_resMgr == null)) {
-                    System.Resources.ResourceManager temp = new System.Resources.ResourceManager("appstore1._03.Properties.Resources", typeof(Resources).Assembly);
-                    _resMgr = temp;
+                    _resMgr = new System.Resources.ResourceManager("appstore1._03.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return _resMgr;
             }
